@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
-using NorvelixLibrary.EnumList;
-using NorvelixLibrary.EventManager;
+using static NorvelixLibrary.EnumList;
+using static NorvelixLibrary.EventManager;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,11 +1,10 @@
 using UnityEngine;
 using UnityEngine.UI;
-using NorvelixLibrary.EnumList;
-using NorvelixLibrary.EventManager;
+using static NorvelixLibrary.EnumList;
+using static NorvelixLibrary.EventManager;
 using System.Collections;
 using DG.Tweening;
 using System.Collections.Generic;
-using Soomla;
 
 /// <summary>
 /// Screen and popup controller driven by M_EventManager events; holds the running score, the count

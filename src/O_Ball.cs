@@ -31,6 +31,7 @@ public class O_Ball : MonoBehaviour
 	private void InitEventListener()
 	{
 		M_EventManager.Instance.AddListener(EnumList.EVENT_TYPE.GAIN_BALL, OnEvent);
+		M_EventManager.Instance.AddListener(EnumList.EVENT_TYPE.INIT_BALL_COUNT, OnEvent);
 	}
 
 	private void OnInitBallCount(int param)
