@@ -5,9 +5,8 @@ set -e
 cd "$(dirname "$0")"
 port=${PORT:-8090}
 dotnet build stubs/CrossMarketingServer -nologo -v q > /dev/null
-dotnet build example -nologo -v q > /dev/null
 dotnet stubs/CrossMarketingServer/bin/Debug/net10.0/CrossMarketingServer.dll "http://127.0.0.1:$port/" &
 server=$!
 trap 'kill $server 2> /dev/null' EXIT
 sleep 1
-CROSS_MARKETING_HOST=${CROSS_MARKETING_HOST:-http://127.0.0.1:$port} dotnet example/bin/Debug/net10.0/Example.dll
+CROSS_MARKETING_HOST=${CROSS_MARKETING_HOST:-http://127.0.0.1:$port} dotnet run --project example

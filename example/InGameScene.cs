@@ -20,12 +20,12 @@ public static class InGameScene
         cameraObject.AddComponent<O_MainCamera>();
 
         GameObject allObject = SceneKit.Object("AllObject").Scaled(SettingVar.allObjectSize);
-        Wall("WallLeft", allObject, -4.5f, 0, 1, 14);
-        Wall("WallRight", allObject, 4.5f, 0, 1, 14);
-        Wall("WallTop", allObject, 0, 6.5f, 10, 1);
-        Wall("WallBottom", allObject, 0, -6.5f, 10, 1);
+        Wall("WallLeft", allObject, -4.5f, 0, 1, 16);
+        Wall("WallRight", allObject, 4.5f, 0, 1, 16);
+        Wall("WallTop", allObject, 0, 7.5f, 10, 1);
+        Wall("WallBottom", allObject, 0, -7.5f, 10, 1);
 
-        GameObject hole = Local(SceneKit.Object("Hole", allObject), 0, 5);
+        GameObject hole = Local(SceneKit.Object("Hole", allObject), 0, 6);
         hole.AddComponent<SpriteRenderer>().sprite = SceneKit.Art("hole");
         CircleCollider2D holeCollider = hole.AddComponent<CircleCollider2D>();
         holeCollider.isTrigger = true;
@@ -33,10 +33,10 @@ public static class InGameScene
         hole.AddComponent<O_Hole>();
 
         O_BallCreater creater = SceneKit.Object("O_BallCreater").AddComponent<O_BallCreater>();
-        creater.ballMin = Local(SceneKit.Object("BallMin", allObject), -3.2f, -3).transform;
-        creater.ballMax = Local(SceneKit.Object("BallMax", allObject), 3.2f, 3.2f).transform;
-        creater.playerBallMin = Local(SceneKit.Object("PlayerBallMin", allObject), -3, -5.4f).transform;
-        creater.playerBallMax = Local(SceneKit.Object("PlayerBallMax", allObject), 3, -5.1f).transform;
+        creater.ballMin = Local(SceneKit.Object("BallMin", allObject), -3.4f, -3.5f).transform;
+        creater.ballMax = Local(SceneKit.Object("BallMax", allObject), 3.4f, 4.5f).transform;
+        creater.playerBallMin = Local(SceneKit.Object("PlayerBallMin", allObject), -3, -6.4f).transform;
+        creater.playerBallMax = Local(SceneKit.Object("PlayerBallMax", allObject), 3, -5.8f).transform;
         creater.ballList = new GameObject[BallCount];
         creater.ballColliderList = new CircleCollider2D[BallCount];
         creater.ballRigidibodyList = new Rigidbody2D[BallCount];

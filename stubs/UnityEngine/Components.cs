@@ -132,10 +132,12 @@ namespace UnityEngine
     {
         private static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
         private readonly Task<byte[]> request;
+        private readonly string url;
         private string failure;
 
         public WWW(string url)
         {
+            this.url = url;
             request = Fetch(url);
         }
 
@@ -175,7 +177,9 @@ namespace UnityEngine
             {
                 byte[] b = bytes;
                 bool png = b.Length >= 24 && b[1] == 'P' && b[2] == 'N' && b[3] == 'G';
-                return png ? new Texture2D(BigEndian(b, 16), BigEndian(b, 20)) : new Texture2D(8, 8);
+                Texture2D result = png ? new Texture2D(BigEndian(b, 16), BigEndian(b, 20)) : new Texture2D(8, 8);
+                result.name = url.Substring(url.LastIndexOf('/') + 1);
+                return result;
             }
         }
 
