@@ -332,9 +332,17 @@ public class M_DataManager : MonoBehaviour, IEventListener
             // deserialization error.
             if (file != null && file.Length > 0)
             {
-                // A save in another format, or one naming a type the binder rejects, throws here
-                // and the file is left open.
-                DBUser data = (DBUser)bf.Deserialize(file);
+                // A save in another format, or one naming a type the binder rejects, throws here;
+                // the file is closed first, so later saves can replace it.
+                DBUser data;
+                try
+                {
+                    data = (DBUser)bf.Deserialize(file);
+                }
+                finally
+                {
+                    file.Close();
+                }
                 dbUser = data;
             }
             else

@@ -145,9 +145,10 @@ public sealed class UM_InAppPurchaseManager : SA.Common.Pattern.Singleton<UM_InA
         purchased.Add(productId);
     }
 
+    /// <summary>The store's dialog stays up about a second before it turns the player back unpaid.</summary>
     private IEnumerator AnswerPurchase(string id)
     {
-        yield return null;
+        yield return new WaitForSeconds(1f);
         Debug.Log("UM_InAppPurchaseManager: purchase of " + id + " failed: no payment was made");
         Action<UM_PurchaseResult> handler = purchaseFinished;
         if (handler != null) handler(new UM_PurchaseResult { isSuccess = false, product = new UM_InAppProduct { id = id } });
