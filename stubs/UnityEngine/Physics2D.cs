@@ -37,6 +37,9 @@ namespace UnityEngine
 
         internal Vector2 Centre { get { return transform.position; } }
 
+        /// <summary>A collider scaled to nothing has no shape, so it touches nothing.</summary>
+        internal abstract bool HasShape { get; }
+
         /// <summary>Distance along the ray to where it enters this collider (0 when it starts inside), or -1.</summary>
         internal abstract float RayEntry(Vector2 origin, Vector2 dir);
     }
@@ -46,6 +49,8 @@ namespace UnityEngine
         public float radius = 0.5f;
 
         internal float WorldRadius { get { return radius * Math.Abs(transform.lossyScale.x); } }
+
+        internal override bool HasShape { get { return WorldRadius > 0; } }
 
         internal override float RayEntry(Vector2 origin, Vector2 dir)
         {
@@ -68,6 +73,8 @@ namespace UnityEngine
         {
             get { Vector3 s = transform.lossyScale; return new Vector2(Math.Abs(size.x * s.x) / 2, Math.Abs(size.y * s.y) / 2); }
         }
+
+        internal override bool HasShape { get { return HalfExtents.x > 0 && HalfExtents.y > 0; } }
 
         internal override float RayEntry(Vector2 origin, Vector2 dir)
         {
@@ -129,7 +136,7 @@ namespace UnityEngine
 
         private static List<Collider2D> Colliders()
         {
-            return EngineHost.Components().OfType<Collider2D>().Where(c => c.enabled && c.gameObject.activeInHierarchy).ToList();
+            return EngineHost.Components().OfType<Collider2D>().Where(c => c.enabled && c.gameObject.activeInHierarchy && c.HasShape).ToList();
         }
 
         /// <summary>Moves the bodies over dt in steps of at most a fixed step, then resolves contacts.</summary>
