@@ -115,7 +115,6 @@ public static class Host
     {
         if (type == typeof(bool)) return bool.Parse(arg);
         if (type == typeof(int)) return int.Parse(arg, CultureInfo.InvariantCulture);
-        if (type == typeof(long)) return long.Parse(arg, CultureInfo.InvariantCulture);
         if (type == typeof(float)) return ParseFloat(arg);
         if (type == typeof(string)) return arg;
         Component component = FindActive(arg);
