@@ -11,8 +11,6 @@ namespace NorvelixLibrary
         private readonly List<State> states = new List<State>();
         private State currentState;
 
-        public State CurrentState { get => currentState; }
-
         public void AddState(State state)
         {
             states.Add(state);

@@ -43,15 +43,12 @@ public sealed class UM_GameServiceManager : SA.Common.Pattern.Singleton<UM_GameS
     private readonly Dictionary<string, long> bestScores = new Dictionary<string, long>();
     private readonly List<string> achievements = new List<string>();
 
-    internal bool IsConnected { get; private set; }
-
     internal IDictionary<string, long> BestScores { get { return bestScores; } }
 
     internal IList<string> UnlockedAchievements { get { return achievements; } }
 
     public void Connect()
     {
-        IsConnected = true;
         Debug.Log("UM_GameServiceManager: connected to the game service");
     }
 
@@ -107,8 +104,6 @@ public sealed class UM_InAppPurchaseManager : SA.Common.Pattern.Singleton<UM_InA
 
     public static UM_InAppPurchaseManager Client { get { return Instance; } }
 
-    internal bool IsConnected { get; private set; }
-
     public event Action<UM_BaseResult> OnRestoreFinished
     {
         add { restoreFinished += value; }
@@ -123,7 +118,6 @@ public sealed class UM_InAppPurchaseManager : SA.Common.Pattern.Singleton<UM_InA
 
     public void Connect()
     {
-        IsConnected = true;
         Debug.Log("UM_InAppPurchaseManager: connected to the store");
     }
 

@@ -278,10 +278,8 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         internal int sceneIndex;
-        internal int framesWaited;
         public bool allowSceneActivation = true;
         public bool isDone { get; internal set; }
-        public float progress { get { return isDone ? 1f : framesWaited > 0 ? 0.9f : 0f; } }
     }
 
     [AttributeUsage(AttributeTargets.Field)]
