@@ -14,7 +14,7 @@ public static class CrossMarketingPopUp
         GameObject managerObject = SceneKit.Object("CrossMarketingManager", parent);
         AnimationManager animation = SceneKit.Object("AnimationManager", managerObject).AddComponent<AnimationManager>();
         ViewManager view = SceneKit.Object("ViewManager", managerObject).AddComponent<ViewManager>();
-        view.popup = SceneKit.Object("PopUp", view.gameObject, false);
+        view.popup = SceneKit.Object("PopUp", view.gameObject, false).Covering();
         view.nonCrossMarketingUI = coveredUI;
 
         RawImage back = RawImage("PopUpBack", view.popup);

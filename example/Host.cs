@@ -125,24 +125,32 @@ public static class Host
         return component;
     }
 
-    /// <summary>Touch down, drag over a few frames, lift: sent to the active pointer handlers.</summary>
+    /// <summary>
+    /// Touch down, drag over a few frames, lift: sent to the active pointer handlers, unless a panel
+    /// drawn over them is open at the touch down, which takes the touch as Unity's event system gives it.
+    /// </summary>
     private static void Drag(Vector2 from, Vector2 to)
     {
         const int steps = 5;
-        Send<IPointerDownHandler>(h => h.OnPointerDown(new PointerEventData { position = from }));
+        bool covered = UnityEngine.Object.FindObjectsOfType<ScreenCover>().Length > 0;
+        Send<IPointerDownHandler>(covered, h => h.OnPointerDown(new PointerEventData { position = from }));
         EngineHost.Frame();
         for (int i = 1; i <= steps; i++)
         {
             Vector2 at = from + (to - from) * ((float)i / steps);
-            Send<IDragHandler>(h => h.OnDrag(new PointerEventData { position = at }));
+            Send<IDragHandler>(covered, h => h.OnDrag(new PointerEventData { position = at }));
             EngineHost.Frame();
         }
-        Send<IPointerUpHandler>(h => h.OnPointerUp(new PointerEventData { position = to }));
+        Send<IPointerUpHandler>(covered, h => h.OnPointerUp(new PointerEventData { position = to }));
         EngineHost.Frame();
     }
 
-    private static void Send<T>(Action<T> call)
+    private static void Send<T>(bool covered, Action<T> call)
     {
+        if (covered)
+        {
+            return;
+        }
         foreach (T handler in UnityEngine.Object.FindObjectsOfType<Component>().OfType<T>().ToList())
         {
             try
@@ -196,6 +204,8 @@ public static class Host
         if (lineRenderer != null && lineRenderer.enabled && lineRenderer.positionCount > 1) return " line " + lineRenderer.GetPosition(0) + " -> " + lineRenderer.GetPosition(lineRenderer.positionCount - 1);
         Rigidbody2D body = c as Rigidbody2D;
         if (body != null) return " body at " + (Vector2)body.transform.position + " speed " + body.velocity.magnitude.ToString("0.00", CultureInfo.InvariantCulture);
+        ParticleSystem particles = c as ParticleSystem;
+        if (particles != null && particles.IsAlive()) return " particles";
         AudioSource audio = c as AudioSource;
         if (audio != null && (audio.isPlaying || audio.mute)) return " audio" + (audio.isPlaying ? " playing" : "") + (audio.mute ? " muted" : "");
         return "";

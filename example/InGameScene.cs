@@ -103,7 +103,7 @@ public static class InGameScene
         }
         ui.addScoreText = SceneKit.Text("AddScoreText", ui.inGamePanel, "+" + SettingVar.allBallScore);
         ui.ballGainUI = SceneKit.Image("BallGainUI", ui.inGamePanel);
-        ui.gameControlPanel = SceneKit.Image("GameControlPanel", canvas).gameObject;
+        ui.gameControlPanel = SceneKit.Image("GameControlPanel", canvas).gameObject.Covering();
 
         ui.stopPopUp = SceneKit.PopUp("StopPopUp", canvas, out ui.stopBack);
         ui.BGMMuteSprite = SceneKit.Art("BGMMuteSprite");
@@ -124,10 +124,9 @@ public static class InGameScene
         ui.gameOverTitleButton = SceneKit.Image("GameOverTitleButton", ui.gameOverBack).gameObject;
         ui.gameOverVideoButton = SceneKit.Image("GameOverVideoButton", ui.gameOverBack).gameObject;
         ui.gameOverVideoTitleButton = SceneKit.Image("GameOverVideoTitleButton", ui.gameOverBack).gameObject;
-        SceneKit.Image("RetryButton", ui.gameOverBack);
 
-        ui.CreditPanel = SceneKit.Object("CreditPanel", canvas);
-        SceneKit.Text("CreditText", ui.CreditPanel, "ONE CUE - thanks for playing");
+        ui.CreditPanel = SceneKit.Object("CreditPanel", canvas).Covering();
+        SceneKit.Text("CreditText", ui.CreditPanel, "Thanks for playing");
     }
 
     private static GameObject Local(GameObject go, float x, float y)

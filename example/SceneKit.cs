@@ -30,6 +30,13 @@ public static class SceneKit
         return go;
     }
 
+    /// <summary>Marks a panel drawn over the table: while it is open, it takes every touch.</summary>
+    public static GameObject Covering(this GameObject go)
+    {
+        go.AddComponent<ScreenCover>();
+        return go;
+    }
+
     public static Sprite Art(string name)
     {
         return new Sprite(name);
@@ -59,9 +66,14 @@ public static class SceneKit
     /// <summary>A popup: the root, and its back panel at scale 0 until the game opens it.</summary>
     public static GameObject PopUp(string name, GameObject parent, out GameObject back, bool active = false)
     {
-        GameObject popUp = Object(name, parent, active);
+        GameObject popUp = Object(name, parent, active).Covering();
         back = Object(name.Replace("PopUp", "") + "Back", popUp).Scaled(0);
         back.AddComponent<Image>().sprite = Art(back.name);
         return popUp;
     }
+}
+
+/// <summary>A screen-covering panel's raycast target, as Unity's event system sees it.</summary>
+public sealed class ScreenCover : MonoBehaviour
+{
 }

@@ -35,7 +35,7 @@ public static class TitleScene
         M_TitleUIManager ui = SceneKit.Object("TitleUIManager").AddComponent<M_TitleUIManager>();
 
         ui.titlePanel = SceneKit.Object("TitlePanel", canvas);
-        ui.titleText = SceneKit.Text("TitleText", ui.titlePanel, "ONE CUE").gameObject;
+        ui.titleText = SceneKit.Text("TitleText", ui.titlePanel, "TITLE").gameObject;
         ui.startText = SceneKit.Text("StartText", ui.titlePanel, "START").gameObject;
         ui.facebookButton = SceneKit.Image("FacebookButton", ui.titlePanel).gameObject;
         ui.leaderBoardButton = SceneKit.Image("LeaderBoardButton", ui.titlePanel).gameObject;

@@ -112,7 +112,7 @@ public class CrossMarketingTests : IDisposable
         }
         if (failure == "missing image")
         {
-            dataDirectory = Path.Combine(Path.GetTempPath(), "onecue-cm-" + Guid.NewGuid().ToString("N"));
+            dataDirectory = Path.Combine(Path.GetTempPath(), "game-cm-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Path.Combine(dataDirectory, "images"));
             foreach (string file in Directory.GetFiles(Path.Combine(AppContext.BaseDirectory, "images")))
                 File.Copy(file, Path.Combine(dataDirectory, "images", Path.GetFileName(file)));

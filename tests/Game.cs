@@ -12,7 +12,7 @@ using Xunit;
 /// </summary>
 public sealed class Game : IDisposable
 {
-    public readonly string DataPath = Path.Combine(Path.GetTempPath(), "onecue-test-" + Guid.NewGuid().ToString("N"));
+    public readonly string DataPath = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
     private readonly StringWriter log = new StringWriter();
     private readonly TextWriter console = Console.Out;
 

@@ -73,7 +73,7 @@ public class InGameTests
     [InlineData(11, false)]
     public void TutorialShowsOnlyWhileTheBestIsAtMostTen(int best, bool shown)
     {
-        using (Game game = Play(user => user.bestScore = best))
+        using (Game game = Start(user => user.bestScore = best))
         {
             Assert.Equal(shown, Game.Find<M_InGameUIManager>().tutorialPopUp.activeSelf);
         }
@@ -375,8 +375,41 @@ public class InGameTests
         }
     }
 
-    /// <summary>Launches, optionally changes the loaded save at the title, starts and waits for the table.</summary>
+    [Fact]
+    public void PanelsOverTheTableTakeTheTouchUntilTheTableIsReadyAgain()
+    {
+        using (Game game = Play())
+        {
+            M_InGameUIManager ui = Game.Find<M_InGameUIManager>();
+            Rigidbody2D cue = Cue().GetComponent<Rigidbody2D>();
+            Place(new Vector2(0, -5), new Vector2(30, 30), 0);
+            game.Do(ShootUp);
+            game.Do(ShootRight);
+            Assert.Equal(0, cue.velocity.x, 3);
+
+            Assert.True(RunUntil(() => ui.gameOverPopUp.activeSelf, 5));
+            Vector3 at = Cue().transform.position;
+            game.Do(ShootRight);
+            Assert.Equal(at, Cue().transform.position);
+            game.Wait(5);
+            game.Do("click M_InGameUIManager.ClickStartGameInOver");
+            Assert.True(RunUntil(() => Laid(ui), 5));
+            game.Do(ShootRight);
+            Assert.True(cue.velocity.x > 20);
+        }
+    }
+
+    /// <summary>Starts a game, as Start does, and closes the tutorial, as a player does before a shot.</summary>
     private static Game Play(Action<M_DataManager.DBUser> preset = null)
+    {
+        Game game = Start(preset);
+        game.Do("click M_InGameUIManager.ActiveControlTutorialPopUp false");
+        game.Wait(0.1f);
+        return game;
+    }
+
+    /// <summary>Launches, optionally changes the loaded save at the title, starts and waits for the table.</summary>
+    private static Game Start(Action<M_DataManager.DBUser> preset = null)
     {
         Game game = new Game();
         game.Wait(6);

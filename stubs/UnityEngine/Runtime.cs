@@ -45,7 +45,7 @@ namespace UnityEngine
             {
                 string path = Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH");
                 if (string.IsNullOrEmpty(path))
-                    path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "OneCue");
+                    path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Game");
                 Directory.CreateDirectory(path);
                 return path;
             }
