@@ -316,8 +316,14 @@ public class M_DataManager : MonoBehaviour, IEventListener
         // leave the file partly written.
         FileStream file = File.Create(Application.persistentDataPath + "/playerUser.dat");
 
-        bf.Serialize(file, dbUser);
-        file.Close();
+        try
+        {
+            bf.Serialize(file, dbUser);
+        }
+        finally
+        {
+            file.Close();
+        }
     }
 
     private void OnUserLoad()

@@ -604,6 +604,18 @@ public class M_InGameUIManager : MonoBehaviour
     public void ClickStartGameInOver()
     {
         soundMnager.click.Play();
+        // A new game starts from zero, as game over already cleared the saved score, ball count
+        // and collection.
+        score = 0;
+        nowBallCount = 0;
+        M_EventManager.Instance.PostNotification(EVENT_TYPE.INIT_BALL_COUNT, this, nowBallCount);
+        scoreText.text = score.ToString();
+        for (int i = 0; i < collectionBall.Length; i++)
+        {
+            collectionBall[i] = false;
+            ballCollectionImage[i].transform.DOScale(1, 0);
+            ballCollectionImage[i].sprite = inactiveBallSprite[i];
+        }
         ActiveControlGameOverPopUp(false);
         // Same 0.3 s delay and ordering as OnVideoReward.
         gameOverPopUp.transform.DOScale(1, 0.3f).OnStepComplete(() =>

@@ -345,12 +345,14 @@ public class M_InGameUIManager1 : MonoBehaviour {
 
     }
     /// <summary>
-    /// Returns to the title screen after game over. The score and the set are reset here, but
-    /// nowBallCount is not.
+    /// Returns to the title screen after game over. The score, the ball count and the set are
+    /// reset here.
     /// </summary>
     public void ClickTitle()
     {
         score = 0;
+        nowBallCount = 0;
+        M_EventManager.Instance.PostNotification(EVENT_TYPE.INIT_BALL_COUNT, this, nowBallCount);
         scoreText.text = score.ToString();
         for (int x = 0; x < collectionBall.Length; x++)
         {
@@ -366,6 +368,8 @@ public class M_InGameUIManager1 : MonoBehaviour {
     public void ClickTitleSeenVideo()
     {
         score = 0;
+        nowBallCount = 0;
+        M_EventManager.Instance.PostNotification(EVENT_TYPE.INIT_BALL_COUNT, this, nowBallCount);
         scoreText.text = score.ToString();
         for (int x = 0; x < collectionBall.Length; x++)
         {
@@ -391,6 +395,17 @@ public class M_InGameUIManager1 : MonoBehaviour {
     }
     public void ClickStartGameInOver()
     {
+        // A new game starts from zero, as OnGameOver already cleared the saved score, ball count
+        // and set.
+        score = 0;
+        nowBallCount = 0;
+        M_EventManager.Instance.PostNotification(EVENT_TYPE.INIT_BALL_COUNT, this, nowBallCount);
+        scoreText.text = score.ToString();
+        for (int x = 0; x < collectionBall.Length; x++)
+        {
+            collectionBall[x] = false;
+            ballCollectionImage[x].DOColor(new Color(0.35f, 0.35f, 0.35f), 0f);
+        }
         ActiveControlGameOverPopUp(false);
         gameOverPopUp.transform.DOScale(1f, 0.3f).OnStepComplete(() => {
             M_EventManager.Instance.PostNotification(EVENT_TYPE.INIT_GAME, this);
@@ -415,7 +430,7 @@ public class M_InGameUIManager1 : MonoBehaviour {
     }
     public void ClickRestore()
     {
-        M_ThirdPartyManager.Instance.Restore();
+        M_ThirdPartyManager.Instance.RestoreItem();
     }
     public void ClickLeaderBoard()
     {

@@ -42,6 +42,12 @@ public class M_ThirdPartyManager : MonoBehaviour {
 
     public const string SuperSonicAndroid = "YOUR_SUPERSONIC_ANDROID_APP_KEY";
 
+#if UNITY_IOS
+    const string SuperSonicAppKey = SuperSonicIOS;
+#else
+    const string SuperSonicAppKey = SuperSonicAndroid;
+#endif
+
     UniShare shareObject;
 
     public GoogleMobileAdBanner banner;
@@ -139,9 +145,13 @@ public class M_ThirdPartyManager : MonoBehaviour {
         M_EventManager.Instance.PostNotification(EnumList.EVENT_TYPE.BUY_LOADING_PANEL_CONTROL, this, false);
     }
 
+    /// <summary>
+    /// Asks the store to restore past purchases; OnRestoreFinished then applies them through
+    /// Restore.
+    /// </summary>
     public void RestoreItem()
     {
-        Restore();
+        UM_InAppPurchaseManager.Client.RestorePurchases();
     }
 
     /// <summary>
@@ -163,13 +173,14 @@ public class M_ThirdPartyManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// Only logs the result; the actual ad removal is applied by Restore. The loading panel is
-    /// closed whether or not the restore succeeded.
+    /// Logs the result and, after a successful restore, applies it through Restore. The loading
+    /// panel is closed whether or not the restore succeeded.
     /// </summary>
     void OnRestoreFinished(UM_BaseResult result)
     {
         if (result.IsSucceeded) {
             Debug.Log("Restore Fnished Successfully");
+            Restore();
         } else {
             Debug.Log("Restore Fnished with error");
         }
@@ -231,7 +242,7 @@ public class M_ThirdPartyManager : MonoBehaviour {
         SupersonicEvents.onVideoStartEvent += VideoStartEvent; 
         SupersonicEvents.onVideoEndEvent += VideoEndEvent;
         Supersonic.Agent.start();
-        Supersonic.Agent.initRewardedVideo(SuperSonicAndroid, uniqueUserId);
+        Supersonic.Agent.initRewardedVideo(SuperSonicAppKey, uniqueUserId);
     }
 
     string uniqueUserId = "OneCue";
@@ -262,7 +273,7 @@ public class M_ThirdPartyManager : MonoBehaviour {
         }
         else
         {
-            Supersonic.Agent.initRewardedVideo(SuperSonicAndroid, uniqueUserId);
+            Supersonic.Agent.initRewardedVideo(SuperSonicAppKey, uniqueUserId);
             Supersonic.Agent.showRewardedVideo();
             //다시 영상 요청
         }

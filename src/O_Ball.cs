@@ -37,6 +37,7 @@ public class O_Ball : MonoBehaviour
 	private void OnInitBallCount(int param)
 	{
 		ballCount = param;
+		nowGuideLine = firstGuideLine - (ballCount * reduceGuideLine);
 	}
 
 	private void OnGainBall()
@@ -75,8 +76,9 @@ public class O_Ball : MonoBehaviour
 			float checkDis = checkVec.magnitude;
 
 			// The line stops at the hit point when an obstacle lies closer than the allowed
-			// length; otherwise it runs the full length past the 0.7 offset.
-			if (checkDis < nowGuideLine)
+			// length; otherwise, or when the ray hits nothing, it runs the full length past the
+			// 0.7 offset.
+			if (hit.collider != null && checkDis < nowGuideLine)
 			{
 				lintPos[0] = this.transform.position;
 				lintPos[1] = hit.point;

@@ -130,6 +130,7 @@ public class CrossMarketingTests : IDisposable
             Assert.Null(Game.Object("CrossMarketing"));
             game.Wait(6);
             Assert.True(Game.Find<M_TitleUIManager>().titlePanel.activeInHierarchy);
+            Assert.DoesNotContain("Exception", game.Log);
         }
     }
 

@@ -285,11 +285,12 @@ public class InGameTests
     }
 
     [Fact]
-    public void RetryRestartsTheTableAndTitleGoesBack()
+    public void RetryStartsANewGameFromZeroAndTitleGoesBack()
     {
         using (Game game = Play())
         {
             M_InGameUIManager ui = Game.Find<M_InGameUIManager>();
+            Pocket(game, 0);
             DropCue(game);
             Assert.True(RunUntil(() => ui.gameOverPopUp.activeSelf, 5));
             game.Do("click M_InGameUIManager.ClickStartGameInOver");
@@ -297,6 +298,18 @@ public class InGameTests
             Assert.False(ui.gameOverPopUp.activeSelf);
             Assert.Equal(SettingVar.allObjectSize, Game.Object("AllObject").transform.localScale.x, 3);
             Assert.Equal("InGame", EngineHost.SceneName);
+            Assert.Equal("0", ui.scoreText.text);
+            Assert.Equal("inactiveBallSprite0", ui.ballCollectionPanel.transform.GetChild(0).GetComponent<Image>().sprite.name);
+
+            // The first gain of the new game: a full guide before it, a count and score of one after.
+            Place(new Vector2(0, -5), new Vector2(0, -2), 1);
+            Hold(new Vector2(540, 600), new Vector2(540, 100));
+            Assert.Equal(SettingVar.firstGuideLine + 0.7f, Length(Balls()[1].transform.GetChild(0).GetComponent<LineRenderer>()), 2);
+            Game.Find<O_TouchPanel>().OnPointerUp(new PointerEventData { position = new Vector2(540, 100) });
+            Assert.True(RunUntil(() => Laid(ui), 10));
+            Assert.Equal("1", ui.scoreText.text);
+            Assert.Equal(1, M_DataManager.Instance.dbUser.nowScore);
+            Assert.Equal(1, M_DataManager.Instance.dbUser.nowBallCount);
 
             DropCue(game);
             Assert.True(RunUntil(() => ui.gameOverPopUp.activeSelf, 5));

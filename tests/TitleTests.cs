@@ -197,7 +197,9 @@ public class TitleTests
             game.Wait(6);
             M_TitleUIManager ui = Game.Find<M_TitleUIManager>();
             game.Do("click M_ThirdPartyManager.BannerInit");
+            ui.buyLoadingPanel.SetActive(true);
             game.Do("click M_TitleUIManager.ClickRestore");
+            Assert.False(ui.buyLoadingPanel.activeSelf);
             Assert.True(M_ThirdPartyManager.Instance.banner.IsVisible);
             Assert.False(Db.isBuyNoAds);
             Assert.True(ui.noAdsButton.activeSelf);

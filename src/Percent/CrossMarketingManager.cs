@@ -43,7 +43,7 @@ namespace Percent
 		private int currentLevel = -2;
 		/// <summary>
 		/// Overwritten with Application.targetFrameRate just before 60 is forced; OnDestroy writes
-		/// it back while animationMode is true.
+		/// it back once the popup has shown while animationMode is true.
 		/// </summary>
 		private int cacheFrameRate = 60; // default framerate
 
@@ -88,8 +88,9 @@ namespace Percent
 		/// <value>The instance.</value>
 		public static CrossMarketingManager Instance
 		{
-			// Prefers a manager already in the scene, otherwise creates a bare GameObject for it.
-			// Awake runs during AddComponent, so loading starts at once.
+			// Prefers a manager already in the scene, otherwise creates a GameObject for it under a
+			// new parent, which initialize keeps and hideAndDestroy removes. Awake runs during
+			// AddComponent, so loading starts at once.
 			get
 			{
 				if( instance == null){
@@ -102,6 +103,7 @@ namespace Percent
 					if (instance == null){
 						GameObject singletonObject = new GameObject();
 						singletonObject.name = "@PercentCrossMarketing";
+						singletonObject.transform.parent = new GameObject().transform;
 						instance = singletonObject.AddComponent(typeof(CrossMarketingManager)) as CrossMarketingManager;
 					}
 				}
@@ -383,8 +385,8 @@ namespace Percent
 		}
 
 		void OnDestroy() {
-			// Only the animated path saved a frame rate to restore.
-			if(animationMode) {
+			// Only an animated show saved a frame rate to restore.
+			if(animationMode && isShowing) {
 				Application.targetFrameRate = cacheFrameRate;
 			}
 

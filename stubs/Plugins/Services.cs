@@ -1,7 +1,8 @@
 // Stand-in for the Stan's Assets plug-ins (SA.Common.Pattern.Singleton, Ultimate Mobile game services
 // UM_GameServiceManager and billing UM_InAppPurchaseManager), the UniShare share plug-in, the
 // Unity.Lang.Utils link helper and the PreciseLocale plug-in. Game services keep scores and
-// achievements and print them; billing answers every purchase unpaid on a later frame.
+// achievements and print them; billing answers every purchase unpaid on a later frame, and a restore
+// brings back only what a test marked as owned.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -98,6 +99,7 @@ public class UM_PurchaseResult
 /// <summary>The billing client. No payment can be made here: only a test's MarkPurchased makes a product owned.</summary>
 public sealed class UM_InAppPurchaseManager : SA.Common.Pattern.Singleton<UM_InAppPurchaseManager>
 {
+    private readonly HashSet<string> owned = new HashSet<string>();
     private readonly HashSet<string> purchased = new HashSet<string>();
     private Action<UM_BaseResult> restoreFinished;
     private Action<UM_PurchaseResult> purchaseFinished;
@@ -133,10 +135,26 @@ public sealed class UM_InAppPurchaseManager : SA.Common.Pattern.Singleton<UM_InA
         return purchased.Contains(id);
     }
 
-    /// <summary>For tests only: makes the product owned, as a restored earlier purchase would.</summary>
+    /// <summary>Asks the store for the account's purchases; the client holds them when it answers, on a later frame.</summary>
+    public void RestorePurchases()
+    {
+        Debug.Log("UM_InAppPurchaseManager: restoring purchases");
+        StartCoroutine(AnswerRestore());
+    }
+
+    /// <summary>For tests only: the store account owns the product, as after a purchase on another device; the client learns it by a restore.</summary>
     internal void MarkPurchased(string productId)
     {
-        purchased.Add(productId);
+        owned.Add(productId);
+    }
+
+    private IEnumerator AnswerRestore()
+    {
+        yield return null;
+        purchased.UnionWith(owned);
+        Debug.Log("UM_InAppPurchaseManager: restore finished, " + purchased.Count + " owned");
+        Action<UM_BaseResult> handler = restoreFinished;
+        if (handler != null) handler(new UM_BaseResult { IsSucceeded = true });
     }
 
     /// <summary>The store's dialog stays up about a second before it turns the player back unpaid.</summary>
