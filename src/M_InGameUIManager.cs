@@ -37,7 +37,7 @@ public class M_InGameUIManager : MonoBehaviour
     public Text endScoreText;
     public Text bestScoreText;
 
-    bool isPopUpAcitve;
+    bool isPopUpActive;
     bool isStop;
     bool isSeenVideo;
 
@@ -62,7 +62,7 @@ public class M_InGameUIManager : MonoBehaviour
     public Animator flag;
     Vector2 nextCameraPos;
     bool isGainPresent;
-    M_SoundManager soundMnager;
+    M_SoundManager soundManager;
     int nowGainBall;
     /// <summary>
     /// Handles every event registered in InitEventListener. Each case casts param to the type it
@@ -138,7 +138,7 @@ public class M_InGameUIManager : MonoBehaviour
         addScoreText.DOFade(0, 0);
         isStop = false;
         dataManager = M_DataManager.Instance;
-        soundMnager = M_SoundManager.Instance;
+        soundManager = M_SoundManager.Instance;
         touchPanel = GameObject.Find("O_TouchPanel");
 
         // Slot images are the first ballCount children of ballCollectionPanel, so the panel needs
@@ -227,7 +227,7 @@ public class M_InGameUIManager : MonoBehaviour
 
     public void CreditControl(bool isActive)
     {
-        soundMnager.click.Play();
+        soundManager.click.Play();
         if (isActive)
             CreditPanel.SetActive(true);
         else
@@ -267,7 +267,7 @@ public class M_InGameUIManager : MonoBehaviour
         // Music is started here only when M_GameManager.isFirst is set; otherwise music state is
         // left as it is.
         if(!dataManager.dbUser.isBGMMute && M_GameManager.Instance.isFirst) {
-            soundMnager.BGMPlayControl(true);
+            soundManager.BGMPlayControl(true);
         }
         
 
@@ -276,17 +276,17 @@ public class M_InGameUIManager : MonoBehaviour
     //사운드 버튼 눌럿을때 
     public void ClickBGMMute()
     {
-        soundMnager.click.Play();
+        soundManager.click.Play();
         if (isBGMMute)          //무음 상태에서 누르면 무음 아닌 상태로 바뀜
         {
-            soundMnager.BGMPlayControl(true);
+            soundManager.BGMPlayControl(true);
             M_EventManager.Instance.PostNotification(EVENT_TYPE.UPDATE_IS_BGM_MUTE, this, false);
             BGMImage.sprite = BGMNoMuteSprite;
             isBGMMute = false;
         }
         else
         {
-            soundMnager.BGMPlayControl(false);
+            soundManager.BGMPlayControl(false);
             M_EventManager.Instance.PostNotification(EVENT_TYPE.UPDATE_IS_BGM_MUTE, this, true);
             BGMImage.sprite = BGMMuteSprite;
             isBGMMute = true;
@@ -296,7 +296,7 @@ public class M_InGameUIManager : MonoBehaviour
 
     public void ClickEffectMute()
     {
-        soundMnager.click.Play();
+        soundManager.click.Play();
         if (isEffectMute)
         {
             M_EventManager.Instance.PostNotification(EVENT_TYPE.UPDATE_IS_EFFECT_MUTE, this, false);
@@ -332,7 +332,7 @@ public class M_InGameUIManager : MonoBehaviour
         M_EventManager.Instance.PostNotification(EVENT_TYPE.INIT_BALL_COLLECTION, this, null);
 
         M_EventManager.Instance.PostNotification(EVENT_TYPE.SAVE_DATA, this, null);
-        soundMnager.click.Play();
+        soundManager.click.Play();
         M_EventManager.Instance.PostNotification(EVENT_TYPE.CHANGE_SCENE, this, (int)SCENE_NUMBER.TITLE);
     }
 
@@ -346,7 +346,7 @@ public class M_InGameUIManager : MonoBehaviour
         // The effect coroutine and its tween callbacks read nowGainBall later, not this call's
         // argument. A second gain before the effect ends retargets them to the newer ball.
         nowGainBall = param;
-        soundMnager.into.Play();
+        soundManager.into.Play();
         // adsCount counts gained balls. GainBallEffect shows an interstitial when it reaches
         // SettingVar.adsCount, and OnGameOver resets it.
         adsCount++;
@@ -420,11 +420,11 @@ public class M_InGameUIManager : MonoBehaviour
 
 
         yield return new WaitForSeconds(0.5f);
-        soundMnager.flag.Play();
+        soundManager.flag.Play();
         if (isGainPresent)
         {
 
-            soundMnager.gain.Play();
+            soundManager.gain.Play();
             // The punch runs only after the scale tween reaches gainBallScale. Otherwise both
             // tweens would fight over the same transform.
             ballCollectionImage[nowGainBall].transform.DOScale(SettingVar.gainBallScale, 0.1f).OnComplete(()
@@ -444,7 +444,7 @@ public class M_InGameUIManager : MonoBehaviour
         if (adsCount >= SettingVar.adsCount)
         {
             // Music is stopped before the interstitial so it does not play under the ad.
-            soundMnager.BGMPlayControl(false);
+            soundManager.BGMPlayControl(false);
             M_ThirdPartyManager.Instance.ShowInterstitialAd();
             adsCount = 0;
         }
@@ -476,7 +476,7 @@ public class M_InGameUIManager : MonoBehaviour
             for (int i = 0; i < collectionBall.Length; i++)
             {
 
-                soundMnager.bomb.Play();
+                soundManager.bomb.Play();
                 M_EventManager.Instance.PostNotification(EVENT_TYPE.CAMERA_SHAKE, this, 0.1f);
                 ballCollectionImage[i].DOKill();
                 collectionBall[i] = false;
@@ -529,7 +529,7 @@ public class M_InGameUIManager : MonoBehaviour
         {
             scoreText.fontSize = 200;
         }
-        soundMnager.score.Play();
+        soundManager.score.Play();
 
         while (true)
         {
@@ -542,7 +542,7 @@ public class M_InGameUIManager : MonoBehaviour
             yield return new WaitForSeconds(0.01f);
 
         }
-        soundMnager.score.Stop();
+        soundManager.score.Stop();
         yield return new WaitForSeconds(0.5f);
         M_EventManager.Instance.PostNotification(EVENT_TYPE.CHANGE_CAMERA_TRANSFORM, this, nextCameraPos);
 
@@ -564,7 +564,7 @@ public class M_InGameUIManager : MonoBehaviour
     public void ClickTitle()
     {
 
-        soundMnager.click.Play();
+        soundManager.click.Play();
         M_EventManager.Instance.PostNotification(EVENT_TYPE.SAVE_DATA, this, null);
         M_EventManager.Instance.PostNotification(EVENT_TYPE.CHANGE_SCENE, this, (int)SCENE_NUMBER.TITLE);
     }
@@ -575,7 +575,7 @@ public class M_InGameUIManager : MonoBehaviour
     public void ClickTitleSeenVideo()
     {
 
-        soundMnager.click.Play();
+        soundManager.click.Play();
         M_EventManager.Instance.PostNotification(EVENT_TYPE.UPDATE_SEEN_ADS, this, false);
         M_EventManager.Instance.PostNotification(EVENT_TYPE.SAVE_DATA, this, null);
         M_EventManager.Instance.PostNotification(EVENT_TYPE.CHANGE_SCENE, this, (int)SCENE_NUMBER.TITLE);
@@ -583,7 +583,7 @@ public class M_InGameUIManager : MonoBehaviour
 
     public void ClickExit()
     {
-        soundMnager.click.Play();
+        soundManager.click.Play();
         Application.Quit();
     }
     private void OnVideoReward()
@@ -603,7 +603,7 @@ public class M_InGameUIManager : MonoBehaviour
     }
     public void ClickStartGameInOver()
     {
-        soundMnager.click.Play();
+        soundManager.click.Play();
         // A new game starts from zero, as game over already cleared the saved score, ball count
         // and collection.
         score = 0;
@@ -640,8 +640,8 @@ public class M_InGameUIManager : MonoBehaviour
     public void ClickShowVideo()
     {
 
-        soundMnager.BGMPlayControl(false);
-        soundMnager.click.Play();
+        soundManager.BGMPlayControl(false);
+        soundManager.click.Play();
         M_EventManager.Instance.PostNotification(EVENT_TYPE.UPDATE_HAVE_DATA, this, true);
         M_EventManager.Instance.PostNotification(EVENT_TYPE.UPDATE_NOW_BALL_COUNT, this, nowBallCount);
         M_EventManager.Instance.PostNotification(EVENT_TYPE.UPDATE_NOW_SCORE, this, score);
@@ -695,7 +695,7 @@ public class M_InGameUIManager : MonoBehaviour
     /// </summary>
     public void ActiveControlStopPopUp(bool isActive)
     {
-        soundMnager.click.Play();
+        soundManager.click.Play();
 
         if (!isStop)
         {
@@ -752,7 +752,7 @@ public class M_InGameUIManager : MonoBehaviour
         }
         else //꺼짐 
         {
-            soundMnager.click.Play();
+            soundManager.click.Play();
             tutorialBack.transform.DOScale(0, 0.05f).OnComplete(() =>
             {
                 tutorialPopUp.SetActive(false);
@@ -778,7 +778,7 @@ public class M_InGameUIManager : MonoBehaviour
 
     public void ActiveControlExitPopUp(bool isActive)
     {
-        soundMnager.click.Play();
+        soundManager.click.Play();
 
         if (isActive) //실행
         {
@@ -831,7 +831,7 @@ public class M_InGameUIManager : MonoBehaviour
     {
         endScoreText.text = score.ToString();
         bestScoreText.text = dataManager.dbUser.bestScore.ToString();
-        soundMnager.gameOver.Play();
+        soundManager.gameOver.Play();
         //영상을 시청하지 않았으면 
         if (!isSeenVideo)
         {

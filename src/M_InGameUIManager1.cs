@@ -74,7 +74,7 @@ public class M_InGameUIManager1 : MonoBehaviour {
     public Text bestScoreText;
 
 
-    bool isPopUpAcitve = false;
+    bool isPopUpActive = false;
     bool isSeenViedo = false;
     bool isSetting;
     bool isStop;

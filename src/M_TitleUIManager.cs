@@ -36,7 +36,7 @@ public class M_TitleUIManager : MonoBehaviour
 	private Vector3 ballCollectionPanelFirstPos;
 
 	public GameObject noAdsButton;
-	private bool isPopUpAcitve;
+	private bool isPopUpActive;
 	private M_DataManager dataManager;
 
 	private bool isHaveData;
@@ -57,7 +57,7 @@ public class M_TitleUIManager : MonoBehaviour
 	public Text topScore;
 	public Text topScoreText;
 
-	private M_SoundManager soundMnager;
+	private M_SoundManager soundManager;
 
 	/// <summary>
 	/// Only the three event types registered in InitEventListener reach this method; others fall
@@ -126,7 +126,7 @@ public class M_TitleUIManager : MonoBehaviour
 		isSetting = false;
 
 		dataManager = M_DataManager.Instance;
-		soundMnager = M_SoundManager.Instance;
+		soundManager = M_SoundManager.Instance;
 		// Sized to SettingVar.ballCount, so changing that count resizes this array on the next
 		// Start.
 		ballCollectionImage = new Image[SettingVar.ballCount];
@@ -213,18 +213,18 @@ public class M_TitleUIManager : MonoBehaviour
 
 	public void ClickBGMMute()
 	{
-		soundMnager.click.Play();
+		soundManager.click.Play();
 
 		if (isBGMMute)
 		{
-			soundMnager.BGMPlayControl(true);
+			soundManager.BGMPlayControl(true);
 			M_EventManager.Instance.PostNotification(NorvelixLibrary.EnumList.EVENT_TYPE.UPDATE_IS_BGM_MUTE, this, false);
 			BGMImage.sprite = BGMNoMuteSprite;
 			isBGMMute = false;
 		}
 		else
 		{
-			soundMnager.BGMPlayControl(false);
+			soundManager.BGMPlayControl(false);
 			M_EventManager.Instance.PostNotification(NorvelixLibrary.EnumList.EVENT_TYPE.UPDATE_IS_BGM_MUTE, this, true);
 			BGMImage.sprite = BGMMuteSprite;
 			isBGMMute = true;
@@ -236,7 +236,7 @@ public class M_TitleUIManager : MonoBehaviour
 
 	public void ClickEffectMute()
 	{
-		soundMnager.click.Play();
+		soundManager.click.Play();
 
 		if (isEffectMute)
 		{
@@ -300,7 +300,7 @@ public class M_TitleUIManager : MonoBehaviour
 		}
 
 		yield return new WaitForSeconds(0.5f);
-		soundMnager.loading.Play();
+		soundManager.loading.Play();
 
 
 		loadingText.GetComponent<Text>().text = "111%";
@@ -342,7 +342,7 @@ public class M_TitleUIManager : MonoBehaviour
 		// not muted.
 		if(!dataManager.dbUser.isBGMMute && M_GameManager.Instance.isFirst)
 		{
-			soundMnager.BGMPlayControl(true);
+			soundManager.BGMPlayControl(true);
 		}
 
 		if (M_GameManager.Instance.isFirst)
@@ -363,7 +363,7 @@ public class M_TitleUIManager : MonoBehaviour
 
 	public void ClickStartGame()
 	{
-		soundMnager.click.Play();
+		soundManager.click.Play();
 
 		// Kills the running intro tweens so they cannot fight the scale-to-zero tweens below.
 		titleText.transform.DOKill();
@@ -403,13 +403,13 @@ public class M_TitleUIManager : MonoBehaviour
 
 	public void ClickFacebook()
 	{
-		soundMnager.click.Play();
+		soundManager.click.Play();
 		M_ThirdPartyManager.Instance.ClickFacebook();
 	}
 
 	public void ClickRate()
 	{
-		soundMnager.click.Play();
+		soundManager.click.Play();
 		M_ThirdPartyManager.Instance.ClickRate();
 	}
 
@@ -418,7 +418,7 @@ public class M_TitleUIManager : MonoBehaviour
 		buyLoadingPanel.SetActive(true);
 		// Hides the purchase panel after 10 s if no result has cleared it first.
 		StartCoroutine(RemoveLoadingPanel());
-		soundMnager.click.Play();
+		soundManager.click.Play();
 		M_ThirdPartyManager.Instance.PurchaseItem("no_ads");
 	}
 
@@ -433,19 +433,19 @@ public class M_TitleUIManager : MonoBehaviour
 
 	public void ClickRestore()
 	{
-		soundMnager.click.Play();
+		soundManager.click.Play();
 		M_ThirdPartyManager.Instance.RestoreItem();
 	}
 
 	public void ClickLeaderBoard()
 	{
-		soundMnager.click.Play();
+		soundManager.click.Play();
 		M_ThirdPartyManager.Instance.ShowLeaderBoard();
 	}
 
 	public void ClickExit()
 	{
-		soundMnager.click.Play();
+		soundManager.click.Play();
 		Application.Quit();
 	}
 
@@ -467,7 +467,7 @@ public class M_TitleUIManager : MonoBehaviour
 	/// </summary>
 	public void ActiveControlPopUp(bool isActive)
 	{
-		soundMnager.click.Play();
+		soundManager.click.Play();
 
 		if (!isSetting)
 		{
@@ -499,7 +499,7 @@ public class M_TitleUIManager : MonoBehaviour
 		}
 		else
 		{
-			soundMnager.click.Play();
+			soundManager.click.Play();
 
 			rateBack.transform.DOScale(0, 0.05f).OnComplete(() =>
 			{
@@ -511,7 +511,7 @@ public class M_TitleUIManager : MonoBehaviour
 
 	public void ActiveControlExitPopUp(bool isActive)
 	{
-		soundMnager.click.Play();
+		soundManager.click.Play();
 
 		if (isActive)
 		{

@@ -8,7 +8,7 @@ public class O_Ball : MonoBehaviour
 {
 	private Rigidbody2D rigid;
 	private LineRenderer guideLine;
-	private Vector3[] lintPos;
+	private Vector3[] linePos;
 	private float firstGuideLine;
 	private float reduceGuideLine;
 	private float nowGuideLine;
@@ -80,16 +80,16 @@ public class O_Ball : MonoBehaviour
 			// 0.7 offset.
 			if (hit.collider != null && checkDis < nowGuideLine)
 			{
-				lintPos[0] = this.transform.position;
-				lintPos[1] = hit.point;
+				linePos[0] = this.transform.position;
+				linePos[1] = hit.point;
 			}
 			else
 			{
-				lintPos[0] = this.transform.position;
-				lintPos[1] = this.transform.position + new Vector3 (dir.x * 0.7f, dir.y*0.7f, 0) + dir * nowGuideLine;	
+				linePos[0] = this.transform.position;
+				linePos[1] = this.transform.position + new Vector3 (dir.x * 0.7f, dir.y*0.7f, 0) + dir * nowGuideLine;	
 			}
 			
-			guideLine.SetPositions(lintPos);
+			guideLine.SetPositions(linePos);
 			
 		}
 		
@@ -107,7 +107,7 @@ public class O_Ball : MonoBehaviour
 		soundManager = M_SoundManager.Instance;
 
 		InitEventListener();
-		lintPos = new Vector3[2];
+		linePos = new Vector3[2];
 		rigid = this.GetComponent<Rigidbody2D>();
 		
 		// Only balls not tagged PlayerBall take the first child's LineRenderer; a PlayerBall never

@@ -27,7 +27,7 @@ public class O_TouchPanel : MonoBehaviour, IPointerDownHandler, IPointerUpHandle
     private Rigidbody2D O_PlayerBall_Rigidbody; // 플레이어 공 강체
 
     private Transform playerBallTrans;  // 플레이어 공 트랜스폼
-    private Vector3[] lintPos;  // 라인 렌더러 벡터 배열
+    private Vector3[] linePos;  // 라인 렌더러 벡터 배열
 
     private Vector2 touchDir;   // 플레이어 공 센터 좌표에서 터치한 곳까지 방향벡터
     private Vector2 hitAndBallDir;  // 레이캐스트로 막힌 곳 충돌지점에서 공의 센터까지의 방향벡터
@@ -47,7 +47,7 @@ public class O_TouchPanel : MonoBehaviour, IPointerDownHandler, IPointerUpHandle
 
         O_PlayerBall_Rigidbody = O_PlayerBall.GetComponent<Rigidbody2D>(); // 플레이어 공 강체
 
-        lintPos = new Vector3[2];   // 라인 렌더러 벡터배열(라인의 위치 저장)
+        linePos = new Vector3[2];   // 라인 렌더러 벡터배열(라인의 위치 저장)
 
         playerBallTrans = O_PlayerBall.transform;   // 플레이어 공 트랜스폼
 
@@ -85,7 +85,7 @@ public class O_TouchPanel : MonoBehaviour, IPointerDownHandler, IPointerUpHandle
             // Points from the current touch back to the press point, so the aim runs opposite the
             // drag, slingshot style.
             touchDir = downPos - eventData.position; // 터치된 곳까지의 방향벡터
-            float touchDirLenght = touchDir.magnitude * SettingVar.touchLeghtFix; // 벡터로의 길이             
+            float touchDirLength = touchDir.magnitude * SettingVar.touchLeghtFix; // 벡터로의 길이             
             
             // The mask -257 is every layer except layer 8, and the ray length is 100 units.
             RaycastHit2D hit = Physics2D.Raycast(O_PlayerBall.transform.position, touchDir.normalized, 100, -257);
@@ -95,13 +95,13 @@ public class O_TouchPanel : MonoBehaviour, IPointerDownHandler, IPointerUpHandle
             Vector2 hitAndBallDirNormal = hitAndBallDir.normalized;
             float hitAndBallDirLength = hitAndBallDir.magnitude;
 
-            lintPos[0] = playerBallTrans.position;            
-            lintPos[1] = playerBallTrans.position; // 라인의 기본 위치, 도착 지점을 공의 센터로  
+            linePos[0] = playerBallTrans.position;            
+            linePos[1] = playerBallTrans.position; // 라인의 기본 위치, 도착 지점을 공의 센터로  
 
             // isPossibleShot is still from the previous drag event here. The first frame after a
             // press always draws a zero-length line.
-            if(hitAndBallDirLength < touchDirLenght && isPossibleShot) {
-                lintPos[1] = hit.point;
+            if(hitAndBallDirLength < touchDirLength && isPossibleShot) {
+                linePos[1] = hit.point;
                 // Layer 9 objects are expected to have an O_Ball on their parent, or GetComponent
                 // returns null.
                 if(hit.collider.gameObject.layer == 9) {
@@ -116,8 +116,8 @@ public class O_TouchPanel : MonoBehaviour, IPointerDownHandler, IPointerUpHandle
                     nowGuideBall = null;
                 }
                 
-            } else if(hitAndBallDirLength >= touchDirLenght && isPossibleShot) {
-                lintPos[1] = playerBallTrans.position + (Vector3)hitAndBallDirNormal * touchDirLenght;
+            } else if(hitAndBallDirLength >= touchDirLength && isPossibleShot) {
+                linePos[1] = playerBallTrans.position + (Vector3)hitAndBallDirNormal * touchDirLength;
 
                 if(nowGuideBall != null)
                     nowGuideBall.transform.parent.GetComponent<O_Ball>().HideGuideLine();
@@ -127,14 +127,14 @@ public class O_TouchPanel : MonoBehaviour, IPointerDownHandler, IPointerUpHandle
 
             // Drags scaled below SettingVar.touchRange collapse the line to a point and cancel the
             // shot.
-            if(touchDirLenght > SettingVar.touchRange) {
-                playerBallLine.SetPositions(lintPos); // 라인이 보이게            
+            if(touchDirLength > SettingVar.touchRange) {
+                playerBallLine.SetPositions(linePos); // 라인이 보이게            
                 isPossibleShot = true;
             }
             else {
-                lintPos[0] = playerBallTrans.position;
-                lintPos[1] = playerBallTrans.position;
-                playerBallLine.SetPositions(lintPos); // 라인을 0으로 만듦            
+                linePos[0] = playerBallTrans.position;
+                linePos[1] = playerBallTrans.position;
+                playerBallLine.SetPositions(linePos); // 라인을 0으로 만듦            
                 isPossibleShot = false;
             }
 

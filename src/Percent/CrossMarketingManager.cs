@@ -61,7 +61,7 @@ namespace Percent
 		
 		// sub manager
 		private AnimationManager animManager;
-		private MarketingDataLoader maketingDataLoader;
+		private MarketingDataLoader marketingDataLoader;
 		private TextureLoader textureLoader;
 		private ClickReporter clickReporter;
 		private ViewManager viewManager;
@@ -226,37 +226,37 @@ namespace Percent
         public void onMainImageClick() {
 			// Each click handler reads one of the five loaded entries by DATA_* index, in the
 			// order the server listed them.
-			goMarket( maketingDataLoader.marketingDatas[MarketingDataLoader.DATA_MAIN].storeUrl );
-			clickReporter.report( id, maketingDataLoader.marketingDatas[MarketingDataLoader.DATA_MAIN].gameId );
+			goMarket( marketingDataLoader.marketingDatas[MarketingDataLoader.DATA_MAIN].storeUrl );
+			clickReporter.report( id, marketingDataLoader.marketingDatas[MarketingDataLoader.DATA_MAIN].gameId );
 		}
 		
 		/// <summary>
 		/// On the clicked item1.
 		/// </summary>
         public void onFirstSubImageClick() {
-			goMarket( maketingDataLoader.marketingDatas[MarketingDataLoader.DATA_SUB_FIRST].storeUrl );
-			clickReporter.report( id, maketingDataLoader.marketingDatas[MarketingDataLoader.DATA_SUB_FIRST].gameId );
+			goMarket( marketingDataLoader.marketingDatas[MarketingDataLoader.DATA_SUB_FIRST].storeUrl );
+			clickReporter.report( id, marketingDataLoader.marketingDatas[MarketingDataLoader.DATA_SUB_FIRST].gameId );
 		}
 		
 		/// <summary>
 		/// On the clicked item2.
 		/// </summary>
         public void onSecondSubImageClick() {
-			goMarket( maketingDataLoader.marketingDatas[MarketingDataLoader.DATA_SUB_SECOND].storeUrl );
-			clickReporter.report( id, maketingDataLoader.marketingDatas[MarketingDataLoader.DATA_SUB_SECOND].gameId );
+			goMarket( marketingDataLoader.marketingDatas[MarketingDataLoader.DATA_SUB_SECOND].storeUrl );
+			clickReporter.report( id, marketingDataLoader.marketingDatas[MarketingDataLoader.DATA_SUB_SECOND].gameId );
 		}
 		
 		/// <summary>
 		/// On the clicked item3.
 		/// </summary>
         public void onThirdSubImageClick() {
-			goMarket( maketingDataLoader.marketingDatas[MarketingDataLoader.DATA_SUB_THIRD].storeUrl );
-			clickReporter.report( id, maketingDataLoader.marketingDatas[MarketingDataLoader.DATA_SUB_THIRD].gameId );
+			goMarket( marketingDataLoader.marketingDatas[MarketingDataLoader.DATA_SUB_THIRD].storeUrl );
+			clickReporter.report( id, marketingDataLoader.marketingDatas[MarketingDataLoader.DATA_SUB_THIRD].gameId );
 		}
 
         public void onFourthSubImageClick() {
-            goMarket( maketingDataLoader.marketingDatas[MarketingDataLoader.DATA_SUB_FOURTH].storeUrl );
-            clickReporter.report( id, maketingDataLoader.marketingDatas[MarketingDataLoader.DATA_SUB_FOURTH].gameId );
+            goMarket( marketingDataLoader.marketingDatas[MarketingDataLoader.DATA_SUB_FOURTH].storeUrl );
+            clickReporter.report( id, marketingDataLoader.marketingDatas[MarketingDataLoader.DATA_SUB_FOURTH].gameId );
         }
 		private void goMarket( string marketUrl ) {
 			Unity.Lang.Utils.isC4NOP( marketUrl );
@@ -271,7 +271,7 @@ namespace Percent
 			// an id of -1 disables the module.
 			if(didCrossMarketingIDSet()) {
 				initialize();
-				maketingDataLoader.requestMarketingData( id, onMarketingDataLoad );
+				marketingDataLoader.requestMarketingData( id, onMarketingDataLoad );
 			} else {
                 Logger.error( "Need to set cross marketing ID!!" );
 			}
@@ -297,7 +297,7 @@ namespace Percent
 			animManager 			= GetComponentInChildren<AnimationManager>();
 			// The loaders and reporter are added at runtime, while the animation and view managers
 			// must already exist as children.
-			maketingDataLoader 	= gameObject.AddComponent<MarketingDataLoader>();
+			marketingDataLoader 	= gameObject.AddComponent<MarketingDataLoader>();
 			textureLoader 		= gameObject.AddComponent<TextureLoader>();
 			clickReporter 		= gameObject.AddComponent<ClickReporter>();
 			viewManager		 	= GetComponentInChildren<ViewManager>();
@@ -327,7 +327,7 @@ namespace Percent
         /// </summary>
         internal void onMarketingDataLoad( bool isSuccess ) {
             if( isSuccess ) {
-				textureLoader.loadImageTexture ( maketingDataLoader.json, maketingDataLoader.marketingDatas, onTextureLoad );
+				textureLoader.loadImageTexture ( marketingDataLoader.json, marketingDataLoader.marketingDatas, onTextureLoad );
 			} else {
                 if( onLoadDataFail != null ) {
                     onLoadDataFail();
