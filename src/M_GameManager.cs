@@ -54,8 +54,8 @@ public class M_GameManager : MonoBehaviour, IEventListener, IStateObject
     private void Start()
     {
         Application.targetFrameRate = 60;
-        // Sets timeScale from tileScale, which is 1.0 by default.
-        Time.timeScale = SettingVar.tileScale;
+        // SettingVar.timeScale is 1.0 by default.
+        Time.timeScale = SettingVar.timeScale;
 
         M_EventManager.Instance.AddListener(EnumList.EVENT_TYPE.INIT_EVENT_LISTENER_IN_MANAGER, OnEvent);
         InitEventListener();

@@ -712,7 +712,7 @@ public class M_InGameUIManager : MonoBehaviour
         {
             // timeScale is restored before the closing tween, because that tween uses scaled time
             // and would not finish while paused.
-            Time.timeScale = SettingVar.tileScale;
+            Time.timeScale = SettingVar.timeScale;
 
             stopBack.transform.DOScale(0, 0.05f).OnComplete(() => { stopPopUp.SetActive(false); });
 

@@ -546,7 +546,7 @@ public class M_InGameUIManager1 : MonoBehaviour {
         {
             // Time scale is restored before the closing tween starts; otherwise that tween would
             // run at a time scale of 0 and never finish.
-            Time.timeScale = SettingVar.tileScale;
+            Time.timeScale = SettingVar.timeScale;
             stopBack.transform.DOScale(0f, 0.05f).OnComplete(() => {
                 stopPopUp.SetActive(false);
             });

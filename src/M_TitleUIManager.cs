@@ -452,7 +452,7 @@ public class M_TitleUIManager : MonoBehaviour
 	private void OnUIInitTitle()
 	{
 		// Restores the time scale from SettingVar whenever the title is shown.
-		Time.timeScale = SettingVar.tileScale;
+		Time.timeScale = SettingVar.timeScale;
 		SettingButton.GetComponent<Image>().sprite = settingUnpressSprite;
 
 		titlePanel.SetActive(true);

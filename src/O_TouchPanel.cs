@@ -85,7 +85,7 @@ public class O_TouchPanel : MonoBehaviour, IPointerDownHandler, IPointerUpHandle
             // Points from the current touch back to the press point, so the aim runs opposite the
             // drag, slingshot style.
             touchDir = downPos - eventData.position; // 터치된 곳까지의 방향벡터
-            float touchDirLength = touchDir.magnitude * SettingVar.touchLeghtFix; // 벡터로의 길이             
+            float touchDirLength = touchDir.magnitude * SettingVar.touchLengthFix; // 벡터로의 길이             
             
             // The mask -257 is every layer except layer 8, and the ray length is 100 units.
             RaycastHit2D hit = Physics2D.Raycast(O_PlayerBall.transform.position, touchDir.normalized, 100, -257);

@@ -24,14 +24,14 @@ public static class SettingVar
     public static float renewDegree = 0.0f;
     public static float ballObjectSize = 1.0f;
     public static float allObjectSize = 0.9f;
-    public static float tileScale = 1.0f;
+    public static float timeScale = 1.0f;
     public static float gainBallScale = 2.0f;
 
     /// <summary>
     /// Read once when the class is first used, so the value follows the screen height then and
     /// ignores later resizing; at 1080 pixels it is about 0.0185.
     /// </summary>
-    public static float touchLeghtFix = 20.0f / Screen.height;
+    public static float touchLengthFix = 20.0f / Screen.height;
     public static float touchRange = 0.9057971f;
 
     public static int allBallScore = 20;
