@@ -507,25 +507,25 @@ public class M_InGameUIManager : MonoBehaviour
     {
         // The font size is chosen from the final value, so the text does not shrink mid-count when
         // it crosses a threshold.
-        int tmp = score + SettingVar.allBallScore;
+        int targetScore = score + SettingVar.allBallScore;
 
-        if (tmp < 100)
+        if (targetScore < 100)
         {
             scoreText.fontSize = 500;
         }
-        else if (tmp >= 100 && tmp < 1000)
+        else if (targetScore >= 100 && targetScore < 1000)
         {
             scoreText.fontSize = 400;
         }
-        else if (tmp >= 1000 && tmp < 10000)
+        else if (targetScore >= 1000 && targetScore < 10000)
         {
             scoreText.fontSize = 300;
         }
-        else if (tmp >= 10000 && tmp < 100000)
+        else if (targetScore >= 10000 && targetScore < 100000)
         {
             scoreText.fontSize = 250;
         }
-        else if (tmp >= 100000 && tmp < 1000000)
+        else if (targetScore >= 100000 && targetScore < 1000000)
         {
             scoreText.fontSize = 200;
         }
@@ -537,7 +537,7 @@ public class M_InGameUIManager : MonoBehaviour
             score++;
 
             scoreText.text = score.ToString();
-            if (score >= tmp)
+            if (score >= targetScore)
                 break;
             yield return new WaitForSeconds(0.01f);
 
@@ -659,9 +659,9 @@ public class M_InGameUIManager : MonoBehaviour
     }
 
 
-    private void OnAddScore(int tmpScore)
+    private void OnAddScore(int addedScore)
     {
-        score += tmpScore;
+        score += addedScore;
         scoreText.text = score.ToString();
         // Same size steps as in Start. The new total is then pushed to saved data so a continue
         // can restore it.

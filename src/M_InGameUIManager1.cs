@@ -462,9 +462,9 @@ public class M_InGameUIManager1 : MonoBehaviour {
     /// Font size steps down as digits are added: below 100 it is 500, below 1000 it is 400, below
     /// 10000 it is 300, below 100000 it is 250. Larger scores keep the last size.
     /// </summary>
-    void OnAddScore(int tmpScore)
+    void OnAddScore(int addedScore)
     {
-        score = score + tmpScore;
+        score = score + addedScore;
         scoreText.text = score.ToString();
         if (score < 100)
         {

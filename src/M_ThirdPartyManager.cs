@@ -287,7 +287,7 @@ public class M_ThirdPartyManager : MonoBehaviour {
     /// Background music resumes here unless muted, and then VIDEO_REWARD tells listeners to grant
     /// the reward.
     /// </summary>
-    void RewardedVideoAdRewardedEvent(SupersonicPlacement aa) //Reward the user 
+    void RewardedVideoAdRewardedEvent(SupersonicPlacement placement) //Reward the user 
     {
         if (!M_DataManager.Instance.dbUser.isBGMMute)
         {

@@ -75,7 +75,6 @@ public class M_UIManager : MonoBehaviour, IEventListener
 
 	public void ClickRestart()
 	{
-		// Scene index 0 is passed as the CHANGE_SCENE parameter.
-		M_EventManager.Instance.PostNotification(EnumList.EVENT_TYPE.CHANGE_SCENE, this, 0);
+		M_EventManager.Instance.PostNotification(EnumList.EVENT_TYPE.CHANGE_SCENE, this, (int)EnumList.SCENE_NUMBER.TITLE);
 	}
 }

@@ -98,75 +98,75 @@ public class O_BallCreater : MonoBehaviour
     /// </summary>
     void OnBallParticleUI(GameObject param)
     {
-        GameObject temp;
-        ballParticleParent.TryGetNextObject(Camera.main.ScreenToWorldPoint(param.transform.position), Quaternion.identity, out temp);
+        GameObject particle;
+        ballParticleParent.TryGetNextObject(Camera.main.ScreenToWorldPoint(param.transform.position), Quaternion.identity, out particle);
 
         // Tags "Ball0" to "Ball6" choose particleMaterial[0] to [6]; any other tag leaves the
         // pooled object's current material unchanged.
         switch (param.tag)
         {
             case "Ball0":
-                temp.GetComponent<ParticleSystemRenderer>().material = particleMaterial[0];
+                particle.GetComponent<ParticleSystemRenderer>().material = particleMaterial[0];
                 break;
             case "Ball1":
-                temp.GetComponent<ParticleSystemRenderer>().material = particleMaterial[1];
+                particle.GetComponent<ParticleSystemRenderer>().material = particleMaterial[1];
                 break;
             case "Ball2":
-                temp.GetComponent<ParticleSystemRenderer>().material = particleMaterial[2];
+                particle.GetComponent<ParticleSystemRenderer>().material = particleMaterial[2];
                 break;
             case "Ball3":
-                temp.GetComponent<ParticleSystemRenderer>().material = particleMaterial[3];
+                particle.GetComponent<ParticleSystemRenderer>().material = particleMaterial[3];
                 break;
             case "Ball4":
-                temp.GetComponent<ParticleSystemRenderer>().material = particleMaterial[4];
+                particle.GetComponent<ParticleSystemRenderer>().material = particleMaterial[4];
                 break;
             case "Ball5":
-                temp.GetComponent<ParticleSystemRenderer>().material = particleMaterial[5];
+                particle.GetComponent<ParticleSystemRenderer>().material = particleMaterial[5];
                 break;
             case "Ball6":
-                temp.GetComponent<ParticleSystemRenderer>().material = particleMaterial[6];
+                particle.GetComponent<ParticleSystemRenderer>().material = particleMaterial[6];
                 break;
             default:
                 break;
         }
 
-        StartCoroutine(BallParticle(temp));
+        StartCoroutine(BallParticle(particle));
     }
 
     //공하고 구멍 충돌했을때 파티클 생성
     void OnBallParticle(GameObject param)
     {
-        GameObject temp;
-        ballParticleParent.TryGetNextObject(param.transform.position, Quaternion.identity, out temp);
+        GameObject particle;
+        ballParticleParent.TryGetNextObject(param.transform.position, Quaternion.identity, out particle);
 
         switch (param.tag)
         {
             case "Ball0":
-                temp.GetComponent<ParticleSystemRenderer>().material = particleMaterial[0];
+                particle.GetComponent<ParticleSystemRenderer>().material = particleMaterial[0];
                 break;
             case "Ball1":
-                temp.GetComponent<ParticleSystemRenderer>().material = particleMaterial[1];
+                particle.GetComponent<ParticleSystemRenderer>().material = particleMaterial[1];
                 break;
             case "Ball2":
-                temp.GetComponent<ParticleSystemRenderer>().material = particleMaterial[2];
+                particle.GetComponent<ParticleSystemRenderer>().material = particleMaterial[2];
                 break;
             case "Ball3":
-                temp.GetComponent<ParticleSystemRenderer>().material = particleMaterial[3];
+                particle.GetComponent<ParticleSystemRenderer>().material = particleMaterial[3];
                 break;
             case "Ball4":
-                temp.GetComponent<ParticleSystemRenderer>().material = particleMaterial[4];
+                particle.GetComponent<ParticleSystemRenderer>().material = particleMaterial[4];
                 break;
             case "Ball5":
-                temp.GetComponent<ParticleSystemRenderer>().material = particleMaterial[5];
+                particle.GetComponent<ParticleSystemRenderer>().material = particleMaterial[5];
                 break;
             case "Ball6":
-                temp.GetComponent<ParticleSystemRenderer>().material = particleMaterial[6];
+                particle.GetComponent<ParticleSystemRenderer>().material = particleMaterial[6];
                 break;
             default:
                 break;
         }
 
-        StartCoroutine(BallParticle(temp));
+        StartCoroutine(BallParticle(particle));
     }
 
     /// <summary>
@@ -388,11 +388,11 @@ public class O_BallCreater : MonoBehaviour
         {
             while (ballPosList.Count < SettingVar.ballCount)
             {
-                Vector2 temp = DecideBallPos(false);
+                Vector2 candidate = DecideBallPos(false);
 
                 if (ballPosList.Count == 0)
                 {
-                    ballPosList.Add(temp);
+                    ballPosList.Add(candidate);
                 }
                 else
                 {
@@ -400,13 +400,13 @@ public class O_BallCreater : MonoBehaviour
 
                     foreach (Vector2 item in ballPosList)
                     {
-                        float tempDistance = (item - temp).magnitude;
+                        float distance = (item - candidate).magnitude;
 
                         // Rejection sampling: a random position is kept only if it is more than 2
                         // * ballDistance from every ball already placed. With ballDistance 0.5, a
                         // candidate 0.9 away from another ball is discarded. The loop ends only
                         // after ballCount positions fit inside the ballMin–ballMax area.
-                        if (tempDistance <= SettingVar.ballDistance*2)
+                        if (distance <= SettingVar.ballDistance*2)
                         {
                             isTooClose = true;
                             break;
@@ -415,7 +415,7 @@ public class O_BallCreater : MonoBehaviour
 
                     if (!isTooClose)
                     {
-                        ballPosList.Add(temp);
+                        ballPosList.Add(candidate);
                     }
                 }
             }
@@ -445,12 +445,12 @@ public class O_BallCreater : MonoBehaviour
             while (true)
             {
                 isCheck = true;
-                Vector2 temp = DecideBallPos(true);
+                Vector2 candidate = DecideBallPos(true);
 
                 foreach (Vector2 item in ballPosList)
                 {
-                    float tempDistance = (item - temp).magnitude;
-                    if (tempDistance <= SettingVar.ballDistance*2)
+                    float distance = (item - candidate).magnitude;
+                    if (distance <= SettingVar.ballDistance*2)
                     {
                         isCheck = false;
                         break;
@@ -459,7 +459,7 @@ public class O_BallCreater : MonoBehaviour
 
                 if (isCheck)
                 {
-                    playerBallPos = temp;
+                    playerBallPos = candidate;
                     break;
                 }
             }
@@ -479,16 +479,12 @@ public class O_BallCreater : MonoBehaviour
     {
         if (isPlayerBall)
         {
-            Vector2 tempPosition = new Vector2(Random.Range(playerBallMin.position.x, playerBallMax.position.x),
+            return new Vector2(Random.Range(playerBallMin.position.x, playerBallMax.position.x),
                     Random.Range(playerBallMin.position.y, playerBallMax.position.y));
-
-            return tempPosition;
         }
 
-        Vector2 ballPosition = new Vector2(Random.Range(ballMin.position.x, ballMax.position.x),
+        return new Vector2(Random.Range(ballMin.position.x, ballMax.position.x),
                 Random.Range(ballMin.position.y, ballMax.position.y));
-
-        return ballPosition;
     }
     #endregion
 }

@@ -43,10 +43,10 @@ public class O_MainCamera : MonoBehaviour {
     }
 
     // 카메라 트랜스폼 바꾸는 함수
-    private void OnChangeCameraTransform(Vector2 tmpVector) {
+    private void OnChangeCameraTransform(Vector2 targetPos) {
         // Pauses any shake or earlier move still running, so it does not fight the new move.
         transform.DOPause();
-        transform.DOMove((Vector3)tmpVector, 0.5f).SetEase(Ease.OutCubic);        
+        transform.DOMove(targetPos, 0.5f).SetEase(Ease.OutCubic);        
         // Zooms in to 0.1 and then snaps back to the saved position and size in InitCamera, ending
         // the transition with a hard cut.
         mainCamera.DOOrthoSize(0.1f, 0.5f).SetEase(Ease.OutCubic).OnComplete(() => InitCamera());

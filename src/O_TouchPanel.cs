@@ -87,8 +87,8 @@ public class O_TouchPanel : MonoBehaviour, IPointerDownHandler, IPointerUpHandle
             touchDir = downPos - eventData.position; // 터치된 곳까지의 방향벡터
             float touchDirLength = touchDir.magnitude * SettingVar.touchLengthFix; // 벡터로의 길이             
             
-            // The mask -257 is every layer except layer 8, and the ray length is 100 units.
-            RaycastHit2D hit = Physics2D.Raycast(O_PlayerBall.transform.position, touchDir.normalized, 100, -257);
+            // The mask is every layer except layer 8, and the ray length is 100 units.
+            RaycastHit2D hit = Physics2D.Raycast(O_PlayerBall.transform.position, touchDir.normalized, 100, ~(1 << 8));
                         
             playerBallLine.enabled = true; // 라인 보이게
             hitAndBallDir = hit.point - (Vector2)playerBallTrans.position;
@@ -156,10 +156,10 @@ public class O_TouchPanel : MonoBehaviour, IPointerDownHandler, IPointerUpHandle
 
             // Only the direction is used; a shot always gets the same force, strokePower *
             // powerHelp, however long the drag.
-            Vector2 pos = (upPos - downPos).normalized; // 방향벡터 정규화
+            Vector2 dir = (upPos - downPos).normalized; // 방향벡터 정규화
             float power = SettingVar.strokePower;
 
-            O_PlayerBall_Rigidbody.AddForce(-new Vector2(pos.x * power * SettingVar.powerHelp, pos.y * power * SettingVar.powerHelp));
+            O_PlayerBall_Rigidbody.AddForce(-new Vector2(dir.x * power * SettingVar.powerHelp, dir.y * power * SettingVar.powerHelp));
 
             M_EventManager.Instance.PostNotification(NorvelixLibrary.EnumList.EVENT_TYPE.GAME_CONTROL_PANEL_CONTROL, this, true);
             M_EventManager.Instance.PostNotification(NorvelixLibrary.EnumList.EVENT_TYPE.GUIDE_TRIGGER_CONTROL, this, false);

@@ -28,8 +28,7 @@ namespace Percent
 
 		protected override void onTween(float startTime)
 		{
-			Color temp = fromColor - (deltaColor * animCurve.Evaluate(getProgress(startTime)));
-			image.color = temp;
+			image.color = fromColor - (deltaColor * animCurve.Evaluate(getProgress(startTime)));
 		}
 		
 		protected override void onTweenEnd(float startTime)

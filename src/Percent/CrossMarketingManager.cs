@@ -177,11 +177,10 @@ namespace Percent
 		/// if device could not show animation, animation will be jump to show completed animation
 		/// </summary>
 		private void playShowAnimation() {
-			// This value is frames per second; a last frame of 0.02 s gives 50, just enough for
-			// the animated path.
-			float deltaTime = 1.0f/Time.deltaTime;
+			// A last frame of 0.02 s gives 50, just enough for the animated path.
+			float fps = 1.0f/Time.deltaTime;
 
-			if( deltaTime >= VALUE_ANIMATION_REQUIRED_FPS ) { // default - show animation
+			if( fps >= VALUE_ANIMATION_REQUIRED_FPS ) { // default - show animation
 				// Saved so OnDestroy can restore the game's rate after 60 is forced for the
 				// tweens.
 				cacheFrameRate = Application.targetFrameRate;

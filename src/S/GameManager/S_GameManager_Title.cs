@@ -17,7 +17,7 @@ namespace S.GameManager
 
         public override void Enter()
         {
-            SceneManager.LoadScene(0);
+            SceneManager.LoadScene((int)EnumList.SCENE_NUMBER.TITLE);
         }
 
         public override void Execute()
