@@ -11,11 +11,11 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// The "InGame" scene as the example builds it (jobs 9 to 17). The table is laid by the game; where a
-/// shot must go somewhere, the test moves the cue ball and one partner onto the laid table (the other
-/// partners off it) and shoots with the example's drag (Hold sends the same touch events without the
-/// lift, to look at the aim mid-drag). The screen is 1080 x 1920 and the camera shows
-/// 16 world units high, so world (x, y) is pixel (540 + 120x, 960 + 120y).
+/// The "InGame" scene as the example builds it (table, aim, shot, pocketing, game over, continue and
+/// pause). The table is laid by the game; where a shot must go somewhere, the test moves the cue ball
+/// and one partner onto the laid table (the other partners off it) and shoots with the example's drag
+/// (Hold sends the same touch events without the lift, to look at the aim mid-drag). The screen is
+/// 1080 x 1920 and the camera shows 16 world units high, so world (x, y) is pixel (540 + 120x, 960 + 120y).
 /// </summary>
 public class InGameTests
 {
